@@ -9,14 +9,20 @@ namespace HWClientInstall
 
         public static void WriteDebugLog(string str, int lev = 0)
         {
+            WriteLog("DebugLog.log", str);
+        }
+
+        public static void WriteExceptionLog(string str, int lev = 0)
+        {
+            WriteLog("ExceptionLog.log", str);
         }
 
         /// <summary>
-        /// Appends a timestamped line and a blank line to ExceptionLog.log next to the running
+        /// Appends a timestamped line and a blank line to the log file next to the running
         /// executable. The folder is looked up once and then cached. Any error is swallowed, so
         /// logging never throws to the caller.
         /// </summary>
-        public static void WriteExceptionLog(string str, int lev = 0)
+        private static void WriteLog(string logFileName, string str)
         {
             try
             {
@@ -34,7 +40,7 @@ namespace HWClientInstall
                     DateTime now = System.DateTime.Now;
                     string strToday = now.ToString("yyyy-MM-dd HH:mm:ss fff");
                     // ReSharper disable once AssignNullToNotNullAttribute
-                    System.IO.StreamWriter w = new System.IO.StreamWriter(Path.Combine(_rootPath, "ExceptionLog.log"), true);
+                    System.IO.StreamWriter w = new System.IO.StreamWriter(Path.Combine(_rootPath, logFileName), true);
                     w.WriteLine($"[{strToday}] {str}");
                     w.WriteLine();
                     w.Flush();

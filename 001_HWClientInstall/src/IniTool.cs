@@ -2,7 +2,6 @@ using System.Text;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows;
-using HWCommonTool.util;
 
 namespace HWClientInstall
 {

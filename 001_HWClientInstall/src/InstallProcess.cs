@@ -16,6 +16,28 @@ namespace HWClientInstall
 {
     class InstallProcess
     {
+        /// <summary>
+        /// 产品ID
+        /// </summary>
+        public enum WhichProduct
+        {
+            eFamilyLib = 1, //族库大师
+            eTransMaster_JZ = 2, //建模大师（建筑）
+            eTransMaster_JD = 3, //建模大师（机电）
+            eTransMaster_SG = 5, //建模大师（施工）
+        }
+
+        /// <summary>
+        /// 产品ID，客户端名称
+        /// </summary>
+        public enum ProductId
+        {
+            HWTools4Revit = 1,
+            CydeTroClient = 2,
+            ZenbeNoClient = 3,
+            JalneDorClient = 5,
+        }
+
         public static Dictionary<int, Tuple<string/*产品名字*/, string/*AddInId*/, string/*entryFileName*/>> ValidProductInfo = new Dictionary<int, Tuple<string, string, string>>()
         {
 
@@ -367,7 +389,7 @@ namespace HWClientInstall
                 }
             }
 
-            string version = HWCommonTool.IniTool.IniTool.GetPrivateProfileString("VersionInfo", "BigVersion", versionFilePath);
+            string version = IniTool.GetPrivateProfileString("VersionInfo", "BigVersion", versionFilePath);
             return version;
         }
 
@@ -985,7 +1007,7 @@ namespace HWClientInstall
                 //描述最后保持为程序根目录即可
                 string uninstallWorkingDirectory = tempPath;
 
-                CreateShortCut(uninstallLinkPath, @"C:\ProgramData\GaltaRiaSoft\install\卸载.ico", iconPath, arguments, uninstallWorkingDirectory);
+                CreateShortCut(uninstallLinkPath, Path.Combine(tempPath, "卸载.ico"), iconPath, arguments, uninstallWorkingDirectory);
             }
             catch (Exception ex)
             {
@@ -1606,7 +1628,7 @@ namespace HWClientInstall
 
         #region 建模大师启停
 
-        public static void TryStartBuildMasterProcess(int? iProductId)
+        public static void TryStartBuildMasterProcess(int? iProductId = null)
         {
             List<OldVersionInfo> oldVersions = new List<OldVersionInfo>();
             //step2：如果没有当前安装实例，则优先级取->建筑>机电>施工 其次择优选择程序处理目标

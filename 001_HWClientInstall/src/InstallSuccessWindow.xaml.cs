@@ -1,5 +1,4 @@
 using Autodesk.RevitAddIns;
-using Common;
 using BRANOLIO.common.util;
 using HWClientInstall.api.rest;
 using System;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Input;
-using ThreadExceptionEventArgs = Common.ThreadExceptionEventArgs;
 
 namespace HWClientInstall
 {

@@ -1,4 +1,3 @@
-using Common;
 using HWClientInstall.api.rest;
 using BRANOLIO.common.util;
 using System;
@@ -209,13 +208,14 @@ namespace HWClientInstall
                 int updateProductId = 0;
                 string userid = "";
                 int uninstallProductId = 0;
-                string oemFlag = "";
-                InstallProcess.ExeType runType = InstallProcess.GetExeMode(args, out bSilent, out curVersion, out maxVersionCanUse, out updateProductId,
-                    out uninstallProductId, out userid, out oemFlag);
+                string hwServer = "";
+                InstallProcess.ExeType runType = InstallProcess.GetExeMode(args, out updateProductId, out curVersion, out maxVersionCanUse, out bSilent,
+                    out uninstallProductId, out hwServer, out userid);
 
                 if (InstallProcess.ExeType.eUpdate == runType)
                 {
-
+                    SoftPublishVersionRestProxy._serverDomainName = hwServer;
+                    RunUpdate(updateProductId, curVersion, maxVersionCanUse, bSilent, userid);
                 }
                 else if (InstallProcess.ExeType.eInstall == runType)
                 {

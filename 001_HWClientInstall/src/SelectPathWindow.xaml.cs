@@ -89,10 +89,6 @@ namespace HWClientInstall
                         Product2.Visibility = Visibility.Visible;
                         Product2.IsChecked = true;
                         Product2.Tag = iKey.ToString();
-                        // Every id shown here goes into _checkFalseProductIds, even though its box
-                        // starts checked. The click handlers toggle membership from this starting
-                        // state.
-                        this._checkFalseProductIds.Add(iKey);
                     }
                     else if (Product3.Content == null || (string)Product3.Content == "")
                     {
@@ -100,7 +96,6 @@ namespace HWClientInstall
                         Product3.Visibility = Visibility.Visible;
                         Product3.IsChecked = true;
                         Product3.Tag = iKey.ToString();
-                        this._checkFalseProductIds.Add(iKey);
                     }
                     else if (Product4.Content == null || (string)Product4.Content == "")
                     {
@@ -108,7 +103,6 @@ namespace HWClientInstall
                         Product4.Visibility = Visibility.Visible;
                         Product4.IsChecked = true;
                         Product4.Tag = iKey.ToString();
-                        this._checkFalseProductIds.Add(iKey);
                     }
                 }
             }

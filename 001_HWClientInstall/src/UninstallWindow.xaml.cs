@@ -66,7 +66,7 @@ namespace HWClientInstall
 
             //检查卸载路径          
             var destPath = "";
-            string destPath_512B = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\BelviFen\\install";
+            string destPath_512B = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\HongWaSoft\\install";
             string destFile_512B = Path.Combine(destPath_512B, "install.ini");
             // The install path comes from the shared install.ini, under section "Product" plus the
             // id, for example "Product3". If the file or key is missing, destPath stays empty and

@@ -7,6 +7,7 @@ using BRANOLIO.Logic;
 using BRANOLIO.net.bean;
 using BRANOLIO.net.rest;
 using BRANOLIO.Tool;
+using BRANOLIO.bean;
 
 namespace BRANOLIO.UI
 {

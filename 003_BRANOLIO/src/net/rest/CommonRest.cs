@@ -2,6 +2,7 @@ using HWCommonTool.PathTool;
 using HWHTTPClient;
 using HWHTTPClient.bean;
 using BRANOLIO.net.bean;
+using BRANOLIO.bean;
 using System;
 using System.Collections.Generic;
 using System.Threading;

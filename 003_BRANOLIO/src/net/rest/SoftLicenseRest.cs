@@ -2,6 +2,7 @@ using HWCommonTool.PathTool;
 using HWHTTPClient;
 using HWHTTPClient.bean;
 using BRANOLIO.net.bean;
+using BRANOLIO.net4Push.bean;
 using System;
 
 namespace BRANOLIO.net.rest

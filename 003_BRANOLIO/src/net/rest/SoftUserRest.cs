@@ -3,6 +3,8 @@ using HWHTTPClient;
 using HWHTTPClient.bean;
 using HWCommonTool.PathTool;
 using BRANOLIO.net.bean;
+using BRANOLIO.bean;
+using BRANOLIO.net4Push.bean;
 
 namespace BRANOLIO.net.rest
 {
