@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.NetworkInformation;
-using System.Threading.Tasks;
 
 namespace BRANOLIO.common.util
 {
@@ -22,11 +21,6 @@ namespace BRANOLIO.common.util
                 .Where(address => address.Length > 0)
                 .OrderBy(address => address)
                 .FirstOrDefault() ?? "";
-        }
-
-        public static Task<string> getHardwareCodeAsync()
-        {
-            return Task.Run(() => getHardwareCode());
         }
 
         public static string getComputerName()
