@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -61,6 +62,20 @@ namespace HWTests
 
             Assert.Equal(InstallProcess.ExeType.eOther, InstallProcess.GetExeMode(args.Split(' '),
                 out updateProductId, out curVersion, out maxVersionCanUse, out bSilent, out uninstallProductId, out hwServer, out userid));
+        }
+
+        /// <summary>
+        /// The exe run alone loads each library it references from its own resources.
+        /// </summary>
+        [Fact]
+        public void AssemblyResolve_LoadsTheEmbeddedLibraries()
+        {
+            MethodInfo resolve = typeof(Program).GetMethod("CurrentDomain_AssemblyResolve", BindingFlags.NonPublic | BindingFlags.Static);
+            foreach (string name in new string[] { "HWHTTPClient4ZK", "HWCommonTool4ZK", "BRANOLIO4ZK", "RestSharp", "Newtonsoft.Json", "RevitAddInUtility" })
+            {
+                Assembly assembly = (Assembly)resolve.Invoke(null, new object[] { null, new ResolveEventArgs(name + ", Version=1.0.0.0") });
+                Assert.Equal(name, assembly.GetName().Name);
+            }
         }
 
         /// <summary>
