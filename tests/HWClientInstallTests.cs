@@ -96,13 +96,13 @@ namespace HWTests
             NewVersionInfo newVersion = allInstallInfos[2].Item1;
             Assert.Equal(oldRoot, allInstallInfos[2].Item2.Single()._rootPath);
             ManualResetEventSlim downloaded = new ManualResetEventSlim();
-            InstallProcess.DownloadFiles(allInstallInfos.Values.Select(v => v.Item1).ToList(), (size, totalSize, speed, remainTime) =>
+            Assert.True(InstallProcess.DownloadFiles(allInstallInfos.Values.Select(v => v.Item1).ToList(), (size, totalSize, speed, remainTime) =>
             {
                 if (size == totalSize)
                 {
                     downloaded.Set();
                 }
-            });
+            }).Result);
             Assert.True(downloaded.Wait(30000));
             Assert.True(InstallProcess.InstallVersions(destPathDic, allInstallInfos, true));
             new SoftPublishVersionRestProxy().reportInstallClient(2, newVersion._versionName, HWHardwareCodeUtil.getHardwareCode());
@@ -115,6 +115,39 @@ namespace HWTests
             byte[] task = File.ReadAllBytes(Path.Combine(newVersion._installDestPath, "install.task"));
             Assert.Equal("删除=" + oldRoot + "$$$", Encoding.UTF8.GetString(task.Reverse().ToArray()));
             Assert.NotNull(StandIn.LastRequest("/common/reportInstallClient/2/3.1.0/" + HWHardwareCodeUtil.getHardwareCode()));
+        }
+
+        /// <summary>
+        /// A failed download ends DownloadFiles with false; a package that can't be installed
+        /// leaves the old version's folder in place and InstallVersions answers false.
+        /// </summary>
+        [Fact]
+        public void Install_FailedDownloadOrPackage_KeepsTheOldVersion()
+        {
+            NewVersionInfo newVersion = new NewVersionInfo() { _productName = "建模大师（建筑）", _versionName = "3.1.0", _applyFileKey = "2/missing.zip",
+                _applyVersionUrl = "http://" + StandIn.Address + "/files/2/missing.zip", _fileSize = 100 };
+            Assert.False(InstallProcess.DownloadFiles(new List<NewVersionInfo> { newVersion }, (size, totalSize, speed, remainTime) => { }).Result);
+
+            string oldRoot = Path.Combine(NewTempDir(), "建模大师（建筑）V3.0");
+            Directory.CreateDirectory(oldRoot);
+            newVersion._downloadZipLocalPath = Path.Combine(NewTempDir(), "missing.zip");
+            Dictionary<int, Tuple<NewVersionInfo, List<OldVersionInfo>>> allInstallInfos = new Dictionary<int, Tuple<NewVersionInfo, List<OldVersionInfo>>>();
+            allInstallInfos.Add(2, new Tuple<NewVersionInfo, List<OldVersionInfo>>(newVersion, new List<OldVersionInfo> { new OldVersionInfo() { _productId = 2, _rootPath = oldRoot } }));
+
+            Assert.False(InstallProcess.InstallVersions(NewTempDir(), allInstallInfos, true));
+            Assert.True(Directory.Exists(oldRoot));
+        }
+
+        /// <summary>
+        /// The update check and the install list compare versions part by part.
+        /// </summary>
+        [Fact]
+        public void CompareVersion_ComparesPartsAsNumbers()
+        {
+            Assert.True(InstallProcess.CompareVersion("3.9.0", "3.10.0") < 0);
+            Assert.True(InstallProcess.CompareVersion("10.0.0", "9.1.0") > 0);
+            Assert.Equal(0, InstallProcess.CompareVersion("3.1.0", "3.1"));
+            Assert.True(InstallProcess.CompareVersion("", "1.0.0") < 0);
         }
 
         [Fact]

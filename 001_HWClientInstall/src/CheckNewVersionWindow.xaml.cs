@@ -20,8 +20,8 @@ namespace HWClientInstall
         public bool _bHasNewVersion;
 
         /// <summary>
-        /// curVersion is compared as a string against the server's version name, so both must use
-        /// the same format.
+        /// curVersion is compared part by part against the server's version name
+        /// (InstallProcess.CompareVersion).
         /// </summary>
         public CheckNewVersionWindow(int updateProductId,string curVersion)
         {
@@ -46,9 +46,7 @@ namespace HWClientInstall
                 return;
             }
 
-            // Ordinal case-insensitive string comparison, not numeric: "1.10" sorts below "1.9",
-            // so multi-digit parts can be misjudged.
-            if (_curVersion.ToLower().CompareTo(_newVersion._versionName.ToLower()) >= 0)
+            if (InstallProcess.CompareVersion(_curVersion, _newVersion._versionName) >= 0)
             {
                 _bHasNewVersion = false;
                 checkBtn.Visibility = Visibility.Visible;
@@ -91,7 +89,7 @@ namespace HWClientInstall
             if (!InstallProcess.PreparInstallInfo(_updateProductId, "", _allOldVersions, _newVersion,true)) { 
                 return;
             }
-            if (_curVersion.ToLower().CompareTo(_newVersion._versionName.ToLower()) >= 0)
+            if (InstallProcess.CompareVersion(_curVersion, _newVersion._versionName) >= 0)
             {
                 _bHasNewVersion = false;
                 return;

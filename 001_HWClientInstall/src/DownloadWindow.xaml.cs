@@ -73,7 +73,7 @@ namespace HWClientInstall
                         }
 
                         bool bNeedDel = false;
-                        // Versions are compared as plain strings, e.g. "2.10" is less than "2.9".
+                        // Versions are compared part by part, e.g. "2.10" is greater than "2.9".
                         string maxOldVersion = "";
                         foreach (OldVersionInfo oldVer in Program._allInstallInfos[curProductId].Item2)
                         {
@@ -82,7 +82,7 @@ namespace HWClientInstall
                                 bNeedDel = true;
                                 break;
                             }
-                            if (String.Compare(oldVer._versionName, maxOldVersion) > 0)
+                            if (InstallProcess.CompareVersion(oldVer._versionName, maxOldVersion) > 0)
                             {
                                 maxOldVersion = oldVer._versionName;
                             }
@@ -90,7 +90,7 @@ namespace HWClientInstall
 
                         // With no old versions maxOldVersion stays empty, so any non-empty server
                         // version is newer and the product is kept.
-                        if (!bNeedDel && String.Compare(Program._allInstallInfos[curProductId].Item1._versionName, maxOldVersion) <= 0)
+                        if (!bNeedDel && InstallProcess.CompareVersion(Program._allInstallInfos[curProductId].Item1._versionName, maxOldVersion) <= 0)
                         {
                             delProducts.Add(curProductId);
                         }
@@ -149,7 +149,11 @@ namespace HWClientInstall
             else
             {
                 // Progress and the later install are driven by the DownloadProgress callback.
-                InstallProcess.DownloadFiles(Program.GetNewVersionInfos(), DownloadProgress);
+                if (!await InstallProcess.DownloadFiles(Program.GetNewVersionInfos(), DownloadProgress))
+                {
+                    MessageBox.Show("下载失败");
+                    this.Close();
+                }
             }
         }
 

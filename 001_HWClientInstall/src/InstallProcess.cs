@@ -393,6 +393,25 @@ namespace HWClientInstall
             return version;
         }
 
+        /// <summary>
+        /// 比较版本号：按"."逐段比较，数字段按数值比较（3.10.0大于3.9.0），缺少的段按0计
+        /// </summary>
+        /// <returns>小于0：version1较低；0：相同；大于0：version1较高</returns>
+        public static int CompareVersion(string version1, string version2)
+        {
+            string[] parts1 = version1.Split('.');
+            string[] parts2 = version2.Split('.');
+            for (int i = 0; i < Math.Max(parts1.Length, parts2.Length); i++)
+            {
+                string part1 = i < parts1.Length ? parts1[i] : "0";
+                string part2 = i < parts2.Length ? parts2[i] : "0";
+                int num1, num2;
+                int ret = int.TryParse(part1, out num1) && int.TryParse(part2, out num2) ? num1.CompareTo(num2) : string.Compare(part1, part2, true);
+                if (ret != 0) { return ret; }
+            }
+            return 0;
+        }
+
         public static string GetRootPathFromEntryDllPath(string entryDllPath)
         {
             DirectoryInfo diInfo = Directory.GetParent(entryDllPath);
@@ -619,8 +638,8 @@ namespace HWClientInstall
         /// </summary>
         /// <param name="allInstallInfos"></param>
         /// <param name="action"> 进度报告：1、已下载大小（bytes）2、总大小（bytes）3、下载速度（v/s）4、剩余时间（单位：y/m/d/H/M/s）</param>
-        /// <returns></returns>
-        public static async void DownloadFiles(List<NewVersionInfo> allInstallInfos, Action<long,long,string,string> action)
+        /// <returns>全部文件下载完整返回true，下载失败或取消返回false</returns>
+        public static async Task<bool> DownloadFiles(List<NewVersionInfo> allInstallInfos, Action<long,long,string,string> action)
         {
             //总大小
             long allSize = 0;
@@ -654,12 +673,15 @@ namespace HWClientInstall
                 var cts = new System.Threading.CancellationTokenSource();
 
                 //进度报告
+                bool bFileDone = false;
                 Action<HWHTTPClient.bean.FileDownResult> newAction = null;
                 newAction += (fileDownResult) =>
                 {
                     long downBytes = 0;//弹窗显示上报进度
                     if (fileDownResult.fileSize4HasDownloaded == curInfo._fileSize)
-                    {//下载结束时的这里会回调3 次，大小等于总大小
+                    {//下载结束时的这里可能回调多次，大小等于总大小，只计一次
+                        if (bFileDone) { return; }
+                        bFileDone = true;
                         downSuccessFileSize += fileDownResult.fileSize4HasDownloaded;//单文件下载时，is单文件成功下载的文件大小
                         downBytes = downSuccessFileSize;//故而更改上报进度时，只在已经下载成功的文件大小上加（保证上报的时候不会大于总大小）
 
@@ -680,15 +702,21 @@ namespace HWClientInstall
                 try
                 {
                     var bRet = await HWHTTPClient.HWFileDownloadClient.getInstance().DownAsync(fileInfo, curInfo._downloadZipLocalPath,progress, cts.Token);
+                    if (!bRet) { return false; }
                 }
                 catch(OperationCanceledException ex)
                 {
                     string exMsg = ex.Message;
-                    break;
-                }              
+                    return false;
+                }
+                catch (Exception ex)
+                {
+                    DebugLog.WriteExceptionLog(ex.Message);
+                    return false;
+                }
             }
 
-           
+            return true;
         }
         #endregion
 
@@ -712,15 +740,33 @@ namespace HWClientInstall
         /// 用新请求到的InstallDestPath+旧的RootPath Overrite安装程序
         /// </summary>
         /// <param name="allInstallInfos"></param>
-        /// <returns></returns>
+        /// <returns>每个产品都安装成功时返回true</returns>
         public static bool InstallVersions(string destPathDic, Dictionary<int, Tuple<NewVersionInfo, List<OldVersionInfo>>> allInstallInfos,bool bDeleteOldVersion=true)
         {
             int iLastSuccess = 0;
             foreach (var pair in allInstallInfos)
             {
+                //下载成功时自动解压
+                bool bRet = false;
+                try
+                {
+                    bRet = InstallNewVersion(destPathDic, pair.Value.Item1);
+                    if (bRet == false)
+                    {//生成了失败报告的，循环下一个产品吧，没法玩了0.0+（源版本保留）
+                        continue;
+                    }
+
+                }
+                catch (Exception ex)
+                {
+                    string execMsg = ex.Message;
+                    DebugLog.WriteExceptionLog(execMsg);
+                    continue;
+                }
+
                 if (bDeleteOldVersion == true)
                 {
-                    //试着删除源版本(注意：不管结果，不处理返回值，不影响流程)
+                    //新版本安装成功后，试着删除源版本(注意：不管结果，不处理返回值，不影响流程)
                     try
                     {
                         AttemptDeleteOld(pair.Value);
@@ -731,25 +777,6 @@ namespace HWClientInstall
                         DebugLog.WriteExceptionLog(execMsg);
 
                     }
-                }
-
-
-                //下载成功时自动解压
-                bool bRet = false;
-                try
-                {
-                    bRet = InstallNewVersion(destPathDic, pair.Value.Item1);
-                    if (bRet == false)
-                    {//生成了失败报告的，循环下一个产品吧，没法玩了0.0+
-                        continue;
-                    }
-
-                }
-                catch (Exception ex)
-                {
-                    string execMsg = ex.Message;
-                    DebugLog.WriteExceptionLog(execMsg);
-                    continue;
                 }
 
 
@@ -816,7 +843,7 @@ namespace HWClientInstall
                 iLastSuccess++;
                 
             }
-            return true;
+            return iLastSuccess == allInstallInfos.Count;
         }
         #endregion
 
@@ -1092,7 +1119,7 @@ namespace HWClientInstall
                             {
                                 System.Threading.Thread.Sleep(100);
                                 sleepCount += 100;
-                                if (sleepCount > 60 * 100)//最长休眠期
+                                if (sleepCount > 10 * 60 * 1000)//最长休眠期（10分钟）
                                 {
                                     break;
                                 }
@@ -1239,7 +1266,7 @@ namespace HWClientInstall
                         {
                             System.Threading.Thread.Sleep(100);
                             sleepCount += 100;
-                            if (sleepCount > 60 * 100)//最长休眠期
+                            if (sleepCount > 10 * 60 * 1000)//最长休眠期（10分钟）
                             {
                                 break;
                             }
@@ -1271,7 +1298,7 @@ namespace HWClientInstall
                         {
                             System.Threading.Thread.Sleep(100);
                             sleepCount += 100;
-                            if (sleepCount > 60 * 100)//最长休眠期
+                            if (sleepCount > 10 * 60 * 1000)//最长休眠期（10分钟）
                             {
                                 break;
                             }
@@ -1365,7 +1392,7 @@ namespace HWClientInstall
                 {
                     string fileName = System.IO.Path.GetFileName(formFileName);
                     string destFileName = Path.Combine(toDir, fileName);
-                    File.Copy(formFileName, destFileName);
+                    File.Copy(formFileName, destFileName, true);
                 }
                 string[] fromDirs = Directory.GetDirectories(fromDir);
                 foreach (var fromDirName in fromDirs)
@@ -1905,7 +1932,7 @@ namespace HWClientInstall
                 DirectoryInfo dicInfo = new DirectoryInfo(dirPath);
                 DirectorySecurity dicSecurity = dicInfo.GetAccessControl(AccessControlSections.All);
                 InheritanceFlags inherits = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
-                FileSystemAccessRule rule = new FileSystemAccessRule("Users", FileSystemRights.FullControl,
+                FileSystemAccessRule rule = new FileSystemAccessRule("Users", FileSystemRights.ReadAndExecute,
                     inherits, PropagationFlags.None, AccessControlType.Allow);
 
                 bool isModified = false;

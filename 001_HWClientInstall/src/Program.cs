@@ -156,34 +156,6 @@ namespace HWClientInstall
             return newVersionInfos;
         }
 
-        /// <summary>
-        /// Sets Enabled under the LSA FipsAlgorithmPolicy key to 0 when it is present and non-zero.
-        /// A missing key or value is left alone. Opening for write needs HKLM write access. Any
-        /// failure is swallowed and startup continues.
-        /// </summary>
-        private static void DisableFips()
-        {
-            try
-            {
-                var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Lsa\\FipsAlgorithmPolicy", true);
-
-                if (key == null) return;
-
-                var o = key.GetValue("Enabled");
-                if (o != null && o.ToString() != "0")
-                {
-                    key.SetValue("Enabled", 0, Microsoft.Win32.RegistryValueKind.DWord);
-                }
-                key.Close();
-                return;
-            }
-            catch (Exception ex)
-            {
-                String msg = ex.Message;
-            }
-           
-        }
-
         [DebuggerNonUserCode]
         [STAThread]
         public static void Main(string[] args)
@@ -192,7 +164,6 @@ namespace HWClientInstall
             {
                 DebugLog.WriteDebugLog("启动");
                 System.Net.WebRequest.DefaultWebProxy = null;   // 解除系统代理，提升访问速度
-                DisableFips();
                 // This check runs before the arguments are parsed, so on a 32-bit system every
                 // mode stops here.
                 bool bIs64BitOperatingSystem = Environment.Is64BitOperatingSystem;
@@ -234,8 +205,9 @@ namespace HWClientInstall
                     MessageBox.Show("启动参数出错！");
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                DebugLog.WriteExceptionLog(ex.Message);
             }
         }
 

@@ -96,6 +96,8 @@ namespace HWClientInstall
                 catch (Exception ex)
                 {
                     string message = ex.Message;
+                    MessageBox.Show(destPath + "\r\n卸载失败：" + message);
+                    return;
                 }
             }
             // Old add-in cleanup still runs when destPath is empty, and it receives the empty

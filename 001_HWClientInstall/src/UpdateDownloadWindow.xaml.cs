@@ -18,9 +18,13 @@ namespace HWClientInstall
             rectProcessBorder.Width = ProgressWidth;
         }
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private async void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            InstallProcess.DownloadFiles(Program.GetNewVersionInfos(), DownloadProgress);
+            if (!await InstallProcess.DownloadFiles(Program.GetNewVersionInfos(), DownloadProgress))
+            {
+                MessageBox.Show("下载失败");
+                this.Close();
+            }
         }
 
         /// <summary>

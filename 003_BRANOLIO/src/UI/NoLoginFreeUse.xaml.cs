@@ -56,9 +56,10 @@ namespace BRANOLIO.UI
             }
             else
             {
+                int iLeftSecond = _iLeftSecond;
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    yzmBtn.Content = "获取验证码(" + _iLeftSecond.ToString() + "s)";
+                    yzmBtn.Content = "获取验证码(" + iLeftSecond.ToString() + "s)";
                     yzmBtn.IsEnabled = false;
                 }));
 

@@ -30,6 +30,7 @@ namespace BRANOLIO.service {
 			} else {
 				if(loginResult == null) {
 					MessageBox.Show("登录失败！");
+					return null;
 				}
 				userLoginWindow.result4SuccessLogin = loginResult;
 				userLoginWindow.Close();
