@@ -32,9 +32,9 @@ namespace HWClientInstall
         private void fastBtn_Click(object sender, RoutedEventArgs e)
         {
             // Related processes are stopped before checks so installed files are not locked.
-            InstallProcess.TryStopBuildMasterProcess(2);
-            InstallProcess.TryStopBuildMasterProcess(3);
-            InstallProcess.TryStopBuildMasterProcess(5);
+            InstallProcess.TryStopBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_JZ);
+            InstallProcess.TryStopBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_JD);
+            InstallProcess.TryStopBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_SG);
             InstallProcess.TryStopHwExploerProcess();
             if (!InstallProcess.IsInternetConnected())
             {

@@ -278,14 +278,14 @@ namespace HWClientInstall
 
 
             //读注册表
-            string armyRegKey = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\HongWaSoft\install";
-            if (!Directory.Exists(armyRegKey))
+            string installDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\HongWaSoft\install";
+            if (!Directory.Exists(installDataPath))
             {
                 //注册表已被清除：1、软件被卸载过 2、安装过程中异常
                 return;
             }
 
-            string iniPath = System.IO.Path.Combine(armyRegKey, "install.ini");
+            string iniPath = System.IO.Path.Combine(installDataPath, "install.ini");
             if (!File.Exists(iniPath))
             {
                 return;
@@ -340,9 +340,9 @@ namespace HWClientInstall
 
                         //已得到的排除掉[注意：Assembly可存在多个2014-2020]
                         bool bExist = false;
-                        foreach (var curForTouch in oldVersions)
+                        foreach (var foundVersion in oldVersions)
                         {
-                            if (curForTouch._rootPath == versionInfo._rootPath)
+                            if (foundVersion._rootPath == versionInfo._rootPath)
                             {
                                 bExist = true;
                                 break;
@@ -853,13 +853,13 @@ namespace HWClientInstall
         {
             try
             {
-                string armyRegKey = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\HongWaSoft\install";
-                if (!Directory.Exists(armyRegKey))
+                string installDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\HongWaSoft\install";
+                if (!Directory.Exists(installDataPath))
                 {
-                    CreateDirectoryWithFullControl(armyRegKey);
+                    CreateDirectoryWithFullControl(installDataPath);
                 }
 
-                string iniPath = System.IO.Path.Combine(armyRegKey, "install.ini");
+                string iniPath = System.IO.Path.Combine(installDataPath, "install.ini");
                 if (!File.Exists(iniPath)) { File.Create(iniPath).Close(); }
                 string strProductKey = "Product" + iProductId.ToString();
                 IniTool.WritePrivateProfileString(strProductKey, "ProductName", newVersionInfo._productName, iniPath);
@@ -876,10 +876,10 @@ namespace HWClientInstall
         {
             try
             {
-                string armyRegKey = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\HongWaSoft\install";
-                if (!Directory.Exists(armyRegKey)) { return; }
+                string installDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\HongWaSoft\install";
+                if (!Directory.Exists(installDataPath)) { return; }
 
-                string iniPath = System.IO.Path.Combine(armyRegKey, "install.ini");
+                string iniPath = System.IO.Path.Combine(installDataPath, "install.ini");
                 if (!File.Exists(iniPath)) { return; }
                 string strProductKey = "Product" + iProductId.ToString();
                 //修改为空字符后，判断读取为空，认为是无效产品。
@@ -961,8 +961,8 @@ namespace HWClientInstall
             {
                 string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 
-                string powerName = ValidProductInfo[iProductId].Item1;
-                string linkPath = desktopPath + @"\" + powerName + ".lnk";
+                string productName = ValidProductInfo[iProductId].Item1;
+                string linkPath = desktopPath + @"\" + productName + ".lnk";
  
                 if (System.IO.File.Exists(linkPath)) 
                 {
@@ -1052,8 +1052,8 @@ namespace HWClientInstall
             {
                 //工作路径
                 string workPath = Environment.GetFolderPath(Environment.SpecialFolder.Programs);
-                string powerName = ValidProductInfo[iProductId].Item1;
-                string menuPath = workPath + @"\红瓦科技\" + powerName;
+                string productName = ValidProductInfo[iProductId].Item1;
+                string menuPath = workPath + @"\红瓦科技\" + productName;
 
                 if (Directory.Exists(menuPath) == true)
                 {
@@ -1526,12 +1526,12 @@ namespace HWClientInstall
             string productAddinFileName = Path.GetFileName(productAddinFilePath);
 
 
-            string addinRealySupportDicPath = GetAddInAttributeValue(productAddinFilePath, "Assembly");
-            addinRealySupportDicPath = Path.GetFileName(addinRealySupportDicPath);
-            if (addinRealySupportDicPath == "") { return false; }
+            string entryDllName = GetAddInAttributeValue(productAddinFilePath, "Assembly");
+            entryDllName = Path.GetFileName(entryDllName);
+            if (entryDllName == "") { return false; }
 
             //根据新安装的文件，检查具备2014-2020中的哪些子目录【多个 ~ 1个2014 ~多个2020】
-            FileInfo[] fileInfos4Entry = dicInfo.GetFiles(addinRealySupportDicPath, SearchOption.AllDirectories);
+            FileInfo[] fileInfos4Entry = dicInfo.GetFiles(entryDllName, SearchOption.AllDirectories);
             if (fileInfos4Entry.Length < 1) { return false; }
 
 
@@ -1658,7 +1658,7 @@ namespace HWClientInstall
         public static void TryStartBuildMasterProcess(int? iProductId = null)
         {
             List<OldVersionInfo> oldVersions = new List<OldVersionInfo>();
-            //step2：如果没有当前安装实例，则优先级取->建筑>机电>施工 其次择优选择程序处理目标
+            //如果没有当前安装实例，则优先级取->建筑>机电>施工 其次择优选择程序处理目标
             if (!iProductId.HasValue)
             {
                 CheckLocalOldVersion_ByRegistry((int)WhichProduct.eTransMaster_JZ, oldVersions);
@@ -1680,7 +1680,7 @@ namespace HWClientInstall
             if (oldVersions.Count < 1) { return; }
 
 
-            //step3：启动确认存在的测试建模大师【每种产品只能启动一个】
+            //启动确认存在的测试建模大师【每种产品只能启动一个】
             var info = oldVersions[0];
 
             string targetProcess = "";

@@ -127,9 +127,9 @@ namespace HWClientInstall
         {
             // Products 2, 3 and 5 and the explorer process are stopped before the Revit check. If
             // Revit is still running, the dialog stays open and the user can retry.
-            InstallProcess.TryStopBuildMasterProcess(2);
-            InstallProcess.TryStopBuildMasterProcess(3);
-            InstallProcess.TryStopBuildMasterProcess(5);
+            InstallProcess.TryStopBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_JZ);
+            InstallProcess.TryStopBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_JD);
+            InstallProcess.TryStopBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_SG);
             InstallProcess.TryStopHwExploerProcess();
             if (InstallProcess.IsRevitRunning())
             {
@@ -143,12 +143,12 @@ namespace HWClientInstall
         private void Product2_Click(object sender, RoutedEventArgs e)
         {
             CheckBox product=sender as CheckBox;
-            int projectId = 0;
+            int productId = 0;
             try
             {
                 // Tag holds the id set in InitProducts. If parsing fails, the id stays 0 and 0 is
                 // still added to or removed from the list.
-                projectId = int.Parse((string)product.Tag);
+                productId = int.Parse((string)product.Tag);
             }
             catch (Exception ex)
             {
@@ -159,16 +159,16 @@ namespace HWClientInstall
             // keep each id in the list at most once.
             if (product.IsChecked == true)
             {
-                if (_checkFalseProductIds.Contains(projectId))
+                if (_checkFalseProductIds.Contains(productId))
                 {
-                    _checkFalseProductIds.Remove(projectId);
+                    _checkFalseProductIds.Remove(productId);
                 }
             }
             else
             {
-                if (!_checkFalseProductIds.Contains(projectId))
+                if (!_checkFalseProductIds.Contains(productId))
                 {
-                    _checkFalseProductIds.Add(projectId);
+                    _checkFalseProductIds.Add(productId);
                 }
             }
         }
@@ -176,10 +176,10 @@ namespace HWClientInstall
         private void Product3_Click(object sender, RoutedEventArgs e)
         {
             CheckBox product = sender as CheckBox;
-            int projectId = 0;
+            int productId = 0;
             try
             {
-                projectId = int.Parse((string)product.Tag);
+                productId = int.Parse((string)product.Tag);
             }
             catch (Exception ex)
             {
@@ -188,16 +188,16 @@ namespace HWClientInstall
 
             if (product.IsChecked == true)
             {
-                if (_checkFalseProductIds.Contains(projectId))
+                if (_checkFalseProductIds.Contains(productId))
                 {
-                    _checkFalseProductIds.Remove(projectId);
+                    _checkFalseProductIds.Remove(productId);
                 }
             }
             else
             {
-                if (!_checkFalseProductIds.Contains(projectId))
+                if (!_checkFalseProductIds.Contains(productId))
                 {
-                    _checkFalseProductIds.Add(projectId);
+                    _checkFalseProductIds.Add(productId);
                 }
             }
         }
@@ -205,10 +205,10 @@ namespace HWClientInstall
         private void Product4_Click(object sender, RoutedEventArgs e)
         {
             CheckBox product = sender as CheckBox;
-            int projectId = 0;
+            int productId = 0;
             try
             {
-                projectId = int.Parse((string)product.Tag);
+                productId = int.Parse((string)product.Tag);
             }
             catch (Exception ex)
             {
@@ -217,16 +217,16 @@ namespace HWClientInstall
 
             if (product.IsChecked == true)
             {
-                if (_checkFalseProductIds.Contains(projectId))
+                if (_checkFalseProductIds.Contains(productId))
                 {
-                    _checkFalseProductIds.Remove(projectId);
+                    _checkFalseProductIds.Remove(productId);
                 }
             }
             else
             {
-                if (!_checkFalseProductIds.Contains(projectId))
+                if (!_checkFalseProductIds.Contains(productId))
                 {
-                    _checkFalseProductIds.Add(projectId);
+                    _checkFalseProductIds.Add(productId);
                 }
             }
         }

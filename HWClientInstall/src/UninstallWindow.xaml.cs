@@ -26,19 +26,19 @@ namespace HWClientInstall
         private void window_Loaded(object sender, RoutedEventArgs e)
         {
             // Ids with no matching case here leave the image empty.
-            if (_uninstallProductId == 1)
+            if (_uninstallProductId == (int)InstallProcess.WhichProduct.eFamilyLib)
             {
                 introduceImg.Source = new BitmapImage(new Uri(@"../Image/zkIntroduce.png", UriKind.Relative));
             }
-            else if (_uninstallProductId == 2)
+            else if (_uninstallProductId == (int)InstallProcess.WhichProduct.eTransMaster_JZ)
             {
                 introduceImg.Source = new BitmapImage(new Uri(@"../Image/jzIntroduce.png", UriKind.Relative));
             }
-            else if (_uninstallProductId == 3)
+            else if (_uninstallProductId == (int)InstallProcess.WhichProduct.eTransMaster_JD)
             {
                 introduceImg.Source = new BitmapImage(new Uri(@"../Image/jdIntroduce.png", UriKind.Relative));
             }
-            else if (_uninstallProductId == 5)
+            else if (_uninstallProductId == (int)InstallProcess.WhichProduct.eTransMaster_SG)
             {
                 introduceImg.Source = new BitmapImage(new Uri(@"../Image/sgIntroduce.png", UriKind.Relative));
             }
@@ -48,9 +48,9 @@ namespace HWClientInstall
         {
             // Only ids 2, 3 and 5 have a process to stop. Other ids go straight to the explorer
             // and Revit checks.
-            if(_uninstallProductId==2 ||
-               _uninstallProductId == 3 ||
-               _uninstallProductId == 5)
+            if(_uninstallProductId == (int)InstallProcess.WhichProduct.eTransMaster_JZ ||
+               _uninstallProductId == (int)InstallProcess.WhichProduct.eTransMaster_JD ||
+               _uninstallProductId == (int)InstallProcess.WhichProduct.eTransMaster_SG)
             {
                 InstallProcess.TryStopBuildMasterProcess(_uninstallProductId);                
             }
@@ -61,20 +61,20 @@ namespace HWClientInstall
                 return;
             }
 
-            // 旧插件路径
-            string oldAddinPath = InstallProcess.ValidProductInfo[_uninstallProductId].Item2;
+            // 旧插件AddInId
+            string oldAddinId = InstallProcess.ValidProductInfo[_uninstallProductId].Item2;
 
             //检查卸载路径          
             var destPath = "";
-            string destPath_512B = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\HongWaSoft\\install";
-            string destFile_512B = Path.Combine(destPath_512B, "install.ini");
+            string installDataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + "\\HongWaSoft\\install";
+            string iniPath = Path.Combine(installDataPath, "install.ini");
             // The install path comes from the shared install.ini, under section "Product" plus the
             // id, for example "Product3". If the file or key is missing, destPath stays empty and
             // the folder delete is skipped.
-            if (File.Exists(destFile_512B))
+            if (File.Exists(iniPath))
             {
                 string section = "Product" + _uninstallProductId;
-                destPath = IniTool.GetPrivateProfileString(section, "InstallLocation", destFile_512B);
+                destPath = IniTool.GetPrivateProfileString(section, "InstallLocation", iniPath);
             }
             if (!String.IsNullOrEmpty(destPath))
             {
@@ -102,11 +102,11 @@ namespace HWClientInstall
             }
             // Old add-in cleanup still runs when destPath is empty, and it receives the empty
             // string.
-            if (!String.IsNullOrEmpty(oldAddinPath))
+            if (!String.IsNullOrEmpty(oldAddinId))
             {
                 try
                 {
-                    InstallProcess.DeleteOldAddin(oldAddinPath, destPath);                  
+                    InstallProcess.DeleteOldAddin(oldAddinId, destPath);                  
                 }
                 catch (Exception ex)
                 {

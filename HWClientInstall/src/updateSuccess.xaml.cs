@@ -14,11 +14,11 @@ namespace HWClientInstall
         public UpdateSuccess( int updateProductId )
         {
             InitializeComponent();
-            if (updateProductId == 1)
+            if (updateProductId == (int)InstallProcess.WhichProduct.eFamilyLib)
             {
                 this.TipBox.Text = "恭喜，升级成功，重启Revit生效！";
             }
-            else if (updateProductId == 2 || updateProductId == 3)
+            else if (updateProductId == (int)InstallProcess.WhichProduct.eTransMaster_JZ || updateProductId == (int)InstallProcess.WhichProduct.eTransMaster_JD)
             {
                 this.TipBox.Text = "恭喜，升级成功，重启建模大师生效！";
             }
@@ -28,17 +28,17 @@ namespace HWClientInstall
         {
             // Checks ids 2, 3, then 5 and starts only the first one present, so at most one
             // process is launched; with none present the window just closes.
-            if (Program._allInstallInfos.ContainsKey(2) == true)
+            if (Program._allInstallInfos.ContainsKey((int)InstallProcess.WhichProduct.eTransMaster_JZ) == true)
             {
-                InstallProcess.TryStartBuildMasterProcess(2);
+                InstallProcess.TryStartBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_JZ);
             }
-            else if (Program._allInstallInfos.ContainsKey(3) == true)
+            else if (Program._allInstallInfos.ContainsKey((int)InstallProcess.WhichProduct.eTransMaster_JD) == true)
             {
-                InstallProcess.TryStartBuildMasterProcess(3);
+                InstallProcess.TryStartBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_JD);
             }
-            else if (Program._allInstallInfos.ContainsKey(5) == true)
+            else if (Program._allInstallInfos.ContainsKey((int)InstallProcess.WhichProduct.eTransMaster_SG) == true)
             {
-                InstallProcess.TryStartBuildMasterProcess( 5 );
+                InstallProcess.TryStartBuildMasterProcess((int)InstallProcess.WhichProduct.eTransMaster_SG);
             }
             this.Close();
         }
