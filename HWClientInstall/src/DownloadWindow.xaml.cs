@@ -49,10 +49,7 @@ namespace HWClientInstall
                 // asks the server.
                 if (!Program._bUserDefineInstall)
                 {
-                    bool bIncludeOtherProduct = true;
-                    bIncludeOtherProduct = Program._bContainOtherProduct;
-
-                    if (!InstallProcess.PreparAllInfos(Program._mainInstallProductId, Program._requestVersion, bIncludeOtherProduct, Program._allInstallInfos) || Program._allInstallInfos.Count < 1 || !Program._allInstallInfos.ContainsKey(Program._mainInstallProductId))
+                    if (!InstallProcess.PreparAllInfos(Program._mainInstallProductId, Program._requestVersion, Program._bContainOtherProduct, Program._allInstallInfos) || Program._allInstallInfos.Count < 1 || !Program._allInstallInfos.ContainsKey(Program._mainInstallProductId))
                     {
                         MessageBox.Show("向服务器请求版本出错");
                         return false;
@@ -165,7 +162,7 @@ namespace HWClientInstall
         { 
             // A total of zero gives NaN or infinity, so the bar width would be invalid. Example:
             // 350 of 1000 bytes gives 0.35, 245 px and 35%.
-            double progress = (double)downloadSize / (double)(downloadTotalSize);
+            double progress = (double)downloadSize / downloadTotalSize;
             double pWidth = ProgressWidth * progress;
             rectProcess.Width = pWidth;
 
@@ -174,7 +171,7 @@ namespace HWClientInstall
 
             // Exact equality is required; a final report below the total never starts
             // installation.
-            if (!(downloadSize == downloadTotalSize))
+            if (downloadSize != downloadTotalSize)
             {
                 return;
             }

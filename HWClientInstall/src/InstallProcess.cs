@@ -251,13 +251,11 @@ namespace HWClientInstall
             if (Program._bOfflineInstall == true)
             {
                 //空白程序，不用询问网络，直接读取本地生成newVersion
-                bool ret = ApplyForNewVersionFromLocal(iProductId,  newVersion);
-                return ret;
+                return ApplyForNewVersionFromLocal(iProductId, newVersion);
             }
 
             //非空白程序，询问网络，接口入参是HWCodeString
-            bool ret2 = ApplyForNewVersionFromServer(iProductId, requestVersion, newVersion);
-            return ret2;
+            return ApplyForNewVersionFromServer(iProductId, requestVersion, newVersion);
 
            
 
@@ -729,11 +727,7 @@ namespace HWClientInstall
         /// <returns></returns>
         public static Task<bool> InstallVersionsAsync(string destPathDic, Dictionary<int, Tuple<NewVersionInfo, List<OldVersionInfo>>> allInstallInfos, bool bDeleteOldVersion = true)
         {
-            return Task.Run(() =>
-            {
-                bool bRet = InstallVersions(destPathDic, allInstallInfos, bDeleteOldVersion);
-                return bRet;
-            });
+            return Task.Run(() => InstallVersions(destPathDic, allInstallInfos, bDeleteOldVersion));
         }
 
         /// <summary>

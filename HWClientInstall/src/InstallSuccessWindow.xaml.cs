@@ -137,8 +137,7 @@ namespace HWClientInstall
             {
                 if (Program._allInstallInfos.ContainsKey(Program._mainInstallProductId))
                 {
-                    var temp = Program._allInstallInfos[Program._mainInstallProductId];
-                    var newInfo = temp.Item1;
+                    var newInfo = Program._allInstallInfos[Program._mainInstallProductId].Item1;
                     string exeName = "";
 
                     // Only these three ids have an executable name. For any other id exeName stays

@@ -166,8 +166,7 @@ namespace HWClientInstall
                 System.Net.WebRequest.DefaultWebProxy = null;   // 解除系统代理，提升访问速度
                 // This check runs before the arguments are parsed, so on a 32-bit system every
                 // mode stops here.
-                bool bIs64BitOperatingSystem = Environment.Is64BitOperatingSystem;
-                if (!bIs64BitOperatingSystem)
+                if (!Environment.Is64BitOperatingSystem)
                 {
                     MessageBox.Show("本安装包只支持64位操作系统!", "提示");
                     return;

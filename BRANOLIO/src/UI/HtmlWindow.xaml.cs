@@ -16,7 +16,7 @@ namespace BRANOLIO.UI
 
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
-			base.DialogResult = new bool?(true);
+			base.DialogResult = true;
 			base.Close();
 		}
 	}
