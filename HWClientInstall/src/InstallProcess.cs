@@ -52,10 +52,10 @@ namespace HWClientInstall
         /// 判断当前主机是否联网
         /// </summary>
         /// <param name="conState"></param>
-        /// <param name="reder"></param>
+        /// <param name="reserved"></param>
         /// <returns></returns>
         [DllImport("wininet.dll")]
-        public static extern bool InternetGetConnectedState(out int conState, int reder);
+        public static extern bool InternetGetConnectedState(out int conState, int reserved);
 
         public static bool IsInternetConnected()
         {
@@ -903,13 +903,13 @@ namespace HWClientInstall
                 string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
                  
                 string linkPath = "";
-                string coPath = "";
+                string icoPath = "";
                 string targetPath = "";
 
                 if (iProductId == (int)WhichProduct.eFamilyLib)
                 {
                     linkPath = desktopPath + @"\族库大师（网页端）.lnk";
-                    coPath = Path.Combine(newVersionInfo._installDestPath, "Image", "zuku.ico");
+                    icoPath = Path.Combine(newVersionInfo._installDestPath, "Image", "zuku.ico");
                     targetPath = @"http://www.library.example/";
                 }
                 else if (iProductId == (int)WhichProduct.eTransMaster_JZ)
@@ -931,7 +931,7 @@ namespace HWClientInstall
 
                 //描述最后保持为程序根目录即可
                 string workingDirectory = newVersionInfo._installDestPath;
-                CreateShortCut(linkPath, coPath, targetPath, "", workingDirectory);
+                CreateShortCut(linkPath, icoPath, targetPath, "", workingDirectory);
             }
             catch (Exception ex)
             {
